@@ -1,0 +1,8 @@
+namespace MiGMadness.Common
+{
+  public enum ControlScheme
+  {
+    Normal,
+    Original
+  }
+}

@@ -1,0 +1,10 @@
+namespace MiGMadness.GameStateManagement
+{
+    public enum ScreenState
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden
+    }
+}

@@ -1,0 +1,8 @@
+namespace MiGMadness
+{
+	public enum HighscoreList
+	{
+		Solo,
+		Coop
+	}
+}

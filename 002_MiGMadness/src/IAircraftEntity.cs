@@ -1,0 +1,10 @@
+namespace MiGMadness
+{
+	public interface IAircraftEntity : IEntity
+	{
+		PlayerVehicle PlayerVehicle { get; set; }
+		AircraftState AircraftState { get; set; }
+		ThreatsList Threats { get; }
+	}
+
+}

@@ -1,0 +1,21 @@
+using MiGMadness.Messages;
+
+namespace MiGMadness.Messages
+{
+    public enum MessageAnimationStyle
+    {
+        Default,
+        PlayerInGame,
+        CreditHeading,
+        CreditName,
+        CreditNameAlt,
+        GlobalHint,
+        Countdown,
+
+        ResumeCountdown,
+
+        TimeRemaining,
+        FlightSchoolBody
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace MiGMadness
+{
+    public enum PlayerBuyStates
+    {
+        PlayerNotSignedIn,
+        PlayerNotOnXboxLive,
+        PlayerLacksPrivilage,
+        PlayerCanBuy
+    }
+}

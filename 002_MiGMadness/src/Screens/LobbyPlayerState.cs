@@ -1,0 +1,9 @@
+namespace MiGMadness.Screens
+{
+    public enum LobbyPlayerState
+    {
+        Inactive,
+        Customize,
+        Ready
+    }
+}

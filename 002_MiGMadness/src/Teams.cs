@@ -1,0 +1,9 @@
+namespace MiGMadness
+{
+	public enum Teams
+	{
+		Neutral,
+		Allies,
+		Axis
+	}
+}

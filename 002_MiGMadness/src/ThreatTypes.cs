@@ -1,0 +1,9 @@
+namespace MiGMadness
+{
+	public enum ThreatTypes
+	{
+		None,
+		Proximity,
+		Enemy
+	}
+}
