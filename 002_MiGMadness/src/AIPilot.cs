@@ -359,7 +359,7 @@ namespace MiGMadness
             }
 
             // Throttle is dropped to zero during any maneuver, whatever the threat logic chose.
-            if (aircraft.AircraftManeuver != AircraftManeuverType.None)
+            if (aircraft.AircraftManeuver != AircraftManeuver.None)
             {
                 _throttle = 0f;
             }

@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using MiGMadness.ControlModels;
 using MiGMadness.Characteristics;
@@ -137,7 +136,7 @@ namespace MiGMadness
       _world            = world;
       _secondaryAmmo    = 2;
 
-      // Random and any unlisted vehicle fall through to the F86 Sabre and the Allies team.
+      // None and any unlisted vehicle fall through to the F86 Sabre and the Allies team.
       switch( playerVehicle )
       {
         case PlayerVehicle.MIG15      :
@@ -145,7 +144,7 @@ namespace MiGMadness
 
         case PlayerVehicle.F86Sabre :
         default        :
-        case PlayerVehicle.Random     : _aircraftCharacteristics = new F86SabreCharacteristics();         _team = Teams.Allies; EngineBurnOffset = new Vector3( 0, 0, -2.6f ); break;
+        case PlayerVehicle.None       : _aircraftCharacteristics = new F86SabreCharacteristics();         _team = Teams.Allies; EngineBurnOffset = new Vector3( 0, 0, -2.6f ); break;
       }
 
       _aircraftCharacteristics.ModifierSpeed    = _world.ModifierSpeed;
@@ -599,7 +598,7 @@ namespace MiGMadness
       }
     }
 
-    protected virtual void StopEngineSoundCue( AudioStopOptions audioStopOption )
+    protected virtual void StopEngineSoundCue( AudioStopOptions audioStopOption = AudioStopOptions.AsAuthored )
     {
       if( _engineLoopCue != null )
       {
@@ -629,7 +628,7 @@ namespace MiGMadness
       }
     }
 
-    protected virtual void StopBurningSoundCue( AudioStopOptions audioStopOption )
+    protected virtual void StopBurningSoundCue( AudioStopOptions audioStopOption = AudioStopOptions.AsAuthored )
     {
       if ( _burningLoopCue != null )
       {
@@ -642,7 +641,7 @@ namespace MiGMadness
     }
 
 
-    protected virtual void StopCannonSoundCue(AudioStopOptions audioStopOption)
+    protected virtual void StopCannonSoundCue(AudioStopOptions audioStopOption = AudioStopOptions.AsAuthored)
     {
       if ( _cannonLoopCue != null )
       {

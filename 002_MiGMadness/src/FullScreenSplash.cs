@@ -41,7 +41,7 @@ namespace MiGMadness
             }
 
             // check if there's no going to a state from this state, don't bother resetting the screen
-            if (nextState != GameState.NONE)
+            if (nextState != GameState.None)
             {
                 // A timeout of 0 means no timeout; only input advances the screen.
                 if ((timeout != 0 && gameTime.TotalGameTime.TotalSeconds > endTime) || (GameControls.Instance.AnyKey || GameControls.Instance.MenuSelect))

@@ -268,7 +268,7 @@ namespace MiGMadness
             this.Position = this.Parent.Position;
             this.Rotation = this.Parent.Rotation;
 
-            Velocity = CalcOrientedVelocity(Parent.OrientationMatrix);
+            Velocity = CalcOrientedVelocity(Parent.OrientationMatrix, 1f);
 
             if (this.Velocity != Vector3.Zero)
             {

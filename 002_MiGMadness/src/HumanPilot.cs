@@ -250,7 +250,7 @@ namespace MiGMadness
             // false in both branches.
             if ((aircraft.AircraftState != AircraftState.Exploding) &&
                 (aircraft.AircraftState != AircraftState.Crashing) &&
-                (aircraft.AircraftState != AircraftState.Crashed))
+                (aircraft.AircraftState != AircraftState.Landed))
             {
                 _shoot = this.Player.Controls.Shoot;
                 _shootSecondary = this.Player.Controls.ShootSecondary;

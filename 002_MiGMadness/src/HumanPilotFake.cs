@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using MiGMadness.Emitters;
 using MiGMadness.Common.Extensions;
 using MiGMadness.Common;
 
@@ -109,7 +108,7 @@ namespace MiGMadness
 					TurnToAngle = aircraft.Angle + deltaAngle;
 				}
 
-				if (aircraft.AircraftManeuver != AircraftManeuverStyle.NONE)
+				if (aircraft.AircraftManeuver != AircraftManeuver.None)
 				{
 					Throttle = 0f;
 				}
@@ -417,7 +416,7 @@ namespace MiGMadness
 			}
 
 			//If we are doing any manuever lets stop our elevation control, we should be coasting while rolling
-			if (aircraft.AircraftManeuver != AircraftManeuverStyle.NONE)
+			if (aircraft.AircraftManeuver != AircraftManeuver.None)
 			{
 				// This must stay last, because any active maneuver overrides every throttle chosen
 				// above.

@@ -12,26 +12,11 @@ namespace MiGMadness
     {
         #region Constructors
 
-        /// <summary>
-        /// The only change from the base class is the RankDevices override below.
-        /// </summary>
         public LegendsGraphicsDeviceManager(Game game)
             : base(game)
         {
         }
 
-        #endregion
-
-        #region Override Methods
-
-        /// <summary>
-        /// Override of RankDevices method
-        /// </summary>
-        protected override void RankDevices(List<GraphicsDeviceInformation> foundDevices)
-        {
-            // Ranking is left to the base class, so foundDevices is ordered as the base leaves it.
-            base.RankDevices(foundDevices);
-        }
         #endregion
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MiGMadness.Common.Collections;
-using MiGMadness.Emitters.Particles;
-using MiGMadness.Emitters;
 
 namespace MiGMadness
 {

@@ -76,7 +76,7 @@ namespace MiGMadness
         {
             get
             {
-                return _team.GetOppositeTeam();
+                return MiGMadness.Team.GetOppositeTeam(_team);
             }
         }
 
@@ -385,7 +385,7 @@ namespace MiGMadness
             _promptForStorageDeviceCanClose = false;
 
             MiGMadness.Screens.ActionComplete cancelCheck = PromptForStorageDeviceCanClose;
-            MiGMadness.Screens.ProgressScreen.Run(MiGMadnessGame.ScreenManager, "Loading Highscores...", MiGMadnessGame.SaveDevice.PromptForDevice, cancelCheck, allowCancel: false, minimumTime: 2.0f);
+            MiGMadness.Screens.ProgressScreen.Run(MiGMadnessGame.ScreenManager, "Loading Highscores...", MiGMadnessGame.SaveDevice.PromptForDevice, cancelCheck, loadingIsSlow: false, minimumDurationSeconds: 2.0f);
         }
 
         public bool PromptForStorageDeviceCanClose()

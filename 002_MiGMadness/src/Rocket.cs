@@ -14,7 +14,7 @@ namespace MiGMadness
     /// Projectile with three styles: straight rockets, homing missiles and mortars that burst in an
     /// area. Each rocket owns a trail child that is switched on or off per frame.
     /// </summary>
-    public class Rocket : Particle, IProjectile
+    public class Rocket : Particle, IProjectile, IAudioEmitter
     {
         #region Constants
 
@@ -162,7 +162,7 @@ namespace MiGMadness
                 case RocketStyles.Missile:
                     shape = MiGMadnessGame.ShapeFactory.GetMissileShape();
                     break;
-                default: // e.g. RocketStyles.Rocket:
+                default: // e.g. RocketStyles.Default:
                     shape = MiGMadnessGame.ShapeFactory.GetRocketShape();
                     break;
             }
@@ -310,7 +310,7 @@ namespace MiGMadness
                         }
                     }
                     break;
-                default: // e.g. RocketStyles.Rocket:
+                default: // e.g. RocketStyles.Default:
 
                         AircraftInGame parent = Owner as AircraftInGame;
 

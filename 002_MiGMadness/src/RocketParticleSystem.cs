@@ -91,7 +91,7 @@ namespace MiGMadness
                     projectileDamageMin = 1.0f * ProjectileDamageScale;
                     projectileDamageMax = 1.0f * ProjectileDamageScale;
                     break;
-                case RocketStyles.Rocket:
+                case RocketStyles.Default:
                 default:
                     numProjectilesPerShot = 2;
                     projectileDamageMin = 1.0f * ProjectileDamageScale;

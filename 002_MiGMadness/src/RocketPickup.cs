@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MiGMadness.Common;
 using Microsoft.Xna.Framework.GamerServices;
-using MiGMadness.ContentTypes.Pickups;
 
 namespace MiGMadness
 {

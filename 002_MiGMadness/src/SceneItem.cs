@@ -7,8 +7,6 @@ using System;
 
 namespace MiGMadness
 {
-    public delegate void SceneItemDiesEventDelegate(object sender, SceneItemEventArgs e);
-    public delegate void SceneItemDyingEventDelegate(object sender, SceneItemEventArgs e);
     /// <summary>
     /// A scene node that is also the list of its own children. Every instance creates a
     /// SpriteBatch, so MiGMadnessGame.Instance must already have a GraphicsDevice when one is

@@ -61,9 +61,9 @@ namespace MiGMadness
 			MaxLives = 5;
 			StartWave = 1;
 			List<PowerupType> AllowedPowerupTypesList = new List<PowerupType>();
-			// Allows every PowerupType from Pyro to SmartBombs, including both ends, so the range
+			// Allows every PowerupType from Pyro to Mortar, including both ends, so the range
 			// depends on the order of the enum.
-			for (PowerupType pType = PowerupType.Pyro;pType <= PowerupType.SmartBombs;pType++)
+			for (PowerupType pType = PowerupType.Pyro;pType <= PowerupType.Mortar;pType++)
 				AllowedPowerupTypesList.Add(pType);
 			AllowedPowerupTypes = AllowedPowerupTypesList.ToArray();
 			EnemyAircraftMax = 20;

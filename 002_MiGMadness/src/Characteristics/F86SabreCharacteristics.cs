@@ -11,10 +11,10 @@ namespace MiGMadness.Characteristics
     {
         private IControlModel _controlModel = 
             new AircraftControlModel2D(
-                maxAngleOfBankEasyMode: 100, maxAngleOfBank: 16f,
-                maxClimbAngle: 25f,
-                turnDumbendingFactor: 0.02f,
-                verticalBendingFactor: 150
+                turnVelocityMaxPerSecond: 100, moveSpeedPerSecond: 16f,
+                maxMoveSpeedPerSecond: 25f,
+                extraRevsAdjustmentPerSecond: 0.02f,
+                turnAccelerationPerSecond: 150
                 );
 
         /// <summary>

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.ControlModels;
-using MiGMadness.ManeuverTests;
 using MiGMadness.Common;
 
 namespace MiGMadness.Characteristics

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
-using MiGMadness.ManeuverTests;
 
 namespace MiGMadness.ControlModels
 {

@@ -5,7 +5,7 @@ using MiGMadness.ContentTypes;
 namespace MiGMadness.Environments
 {
     /// <summary>
-    /// Maps each render style to a lighting rig; Automatic is the day/night cycle and the others
+    /// Maps each render style to a lighting rig; DayNightCycle is the day/night cycle and the others
     /// are loaded from content by style name.
     /// </summary>
     public class EnvironmentManager : GameComponent
@@ -16,7 +16,7 @@ namespace MiGMadness.Environments
             :base(game)
         {
             _dayNightCycle = new DayNightCycleEnvironment();
-            _lightingList[(int)RenderStyle.Automatic] = _dayNightCycle;
+            _lightingList[(int)RenderStyle.DayNightCycle] = _dayNightCycle;
             // Each content asset name is the style's enum name, so renaming a style also renames
             // its asset.
             _lightingList[(int)RenderStyle.HighContrast] = game.Content.Load<LightingRig>("Content/LightingRigs/" + RenderStyle.HighContrast);
@@ -46,8 +46,8 @@ namespace MiGMadness.Environments
 
             set
             {
-                // The day/night cycle cannot be replaced; assigning to Automatic is ignored.
-                if (renderStyle == RenderStyle.Automatic)
+                // The day/night cycle cannot be replaced; assigning to DayNightCycle is ignored.
+                if (renderStyle == RenderStyle.DayNightCycle)
                     return;
 
                 _lightingList[(int)renderStyle] = value;

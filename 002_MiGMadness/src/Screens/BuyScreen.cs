@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using DalriNo;
 using System;
 using System.Linq;
-using Microsoft.Xna.Framework.Storage;
 using MiGMadness.Common;
 using MiGMadness.GameStateManagement;
 using MiGMadness.Messages;
@@ -308,13 +306,13 @@ namespace MiGMadness.Screens
             var slideBrightness = MathHelper.SmoothStep(1f, 0f, _slidePosition);
             var brightness = PositionToAlpha(slideBrightness);
 
-            var rect = _lastSlideTexture.GetTextureToFitRectangle(destination);
+            var rect = LayoutManager.GetTextureToFitRectangle(_lastSlideTexture, destination);
             var brightColor = new Color(255, 255, 255, (int)255);
             // The back slide is drawn fully opaque, so the new slide's alpha controls the
             // crossfade by itself.
             ScreenManager.SpriteBatch.Draw(_lastSlideTexture, rect, brightColor);
 
-            rect = _slideTextures[_slideIndex].GetTextureToFitRectangle(destination);
+            rect = LayoutManager.GetTextureToFitRectangle(_slideTextures[_slideIndex], destination);
             brightColor = new Color(255, 255, 255, (int)brightness);
             ScreenManager.SpriteBatch.Draw(_slideTextures[_slideIndex], rect, brightColor);
 

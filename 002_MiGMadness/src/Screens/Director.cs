@@ -644,7 +644,7 @@ namespace MiGMadness.Screens
                     playerVehicle = PlayerVehicle.F86Sabre;
                     break;
                     
-                case Teams.Communists:
+                case Teams.Axis:
                 default:
                     playerVehicle = PlayerVehicle.MIG15;
                     break;
@@ -682,7 +682,7 @@ namespace MiGMadness.Screens
                         playerVehicle = PlayerVehicle.F86Sabre;
                         break;
 
-                    case Teams.Communists:
+                    case Teams.Axis:
                     default:
                         playerVehicle = PlayerVehicle.MIG15;
                         break;
@@ -716,7 +716,7 @@ namespace MiGMadness.Screens
                     playerVehicle = PlayerVehicle.F86Sabre;
                     break;
 
-                case Teams.Communists:
+                case Teams.Axis:
                 default:
                     playerVehicle = PlayerVehicle.MIG15;
                     break;

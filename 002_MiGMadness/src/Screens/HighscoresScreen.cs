@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Audio;
 using MiGMadness.Common;
 using MiGMadness.Common.Extensions;
 using MiGMadness.GameStateManagement;
-using MiGMadness.Strings;
 using MiGMadness.Highscores;
 
 namespace MiGMadness.Screens
@@ -143,7 +142,7 @@ namespace MiGMadness.Screens
             if (Common.GameControls.Instance.MenuSelect || 
                 Common.GameControls.Instance.MenuCancel)
                 DoCancel();
-            else if (Common.GameControls.Instance.MenuLeft && _listType > HighscoreList.Player)
+            else if (Common.GameControls.Instance.MenuLeft && _listType > HighscoreList.Solo)
             {
                 // Reset page number...
                 _pageNumber = 1;
@@ -201,7 +200,7 @@ namespace MiGMadness.Screens
             fontColor.A = this.TransitionAlpha;
             Color fontColorShadow = Color.White;
             // The shadow tone used for disabled arrows is capped at half opacity.
-            fontColorShadow.A = Convert.ToByte(Math.Min(this.TransitionAlpha, 128));
+            fontColorShadow.A = Convert.ToByte(Math.Min((int)this.TransitionAlpha, 128));
 
             // Pulses about once a second. flashScale ranges from 0 to 2 and drives the text and
             // arrow throbbing.
@@ -229,7 +228,7 @@ namespace MiGMadness.Screens
                 case HighscoreList.Coop:
                     sListName = "Co-op rankings";
                     break;
-                case HighscoreList.Player:
+                case HighscoreList.Solo:
                 default:
                     sListName = "Solo rankings";
                     break;
@@ -258,7 +257,7 @@ namespace MiGMadness.Screens
 
             // A dimmed, still arrow shows that no earlier list exists. Otherwise the arrow pulses
             // by up to 30% larger.
-            if (_listType == HighscoreList.Player)
+            if (_listType == HighscoreList.Solo)
             {
                 scaleArrow = 1.0F;
                 shade = fontColorShadow;

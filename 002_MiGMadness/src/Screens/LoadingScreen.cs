@@ -397,7 +397,7 @@ namespace MiGMadness.Screens
                 {
                     SpriteBatch = ScreenManager.SpriteBatch,
                     Font = ScreenManager.Font,
-                    Color = new Color(255, 255, 255, TransitionAlpha),
+                    Color = new Color(255, 255, 255, (int)TransitionAlpha),
                     Scale = 1f,
                 };
 

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using MiGMadness.Common.Localization;
-using MiGMadness.Maps.Menus;
 using Color = Microsoft.Xna.Framework.Color;
 using DepthStencilState = Microsoft.Xna.Framework.Graphics.DepthStencilState;
 

@@ -263,8 +263,8 @@ namespace MiGMadness.Screens
             Boolean exitToMainMenu = false;
             Boolean reconnectController = false;
             PlayerIndex? playerToReactivate = null;
-            PlayerIndex whoStarted = GameControls.Instance.StartPressedWho;
-            PlayerIndex whoCalledMenu = GameControls.Instance.MenuSelectWho;
+            PlayerIndex? whoStarted = GameControls.Instance.StartPressedWho;
+            PlayerIndex? whoCalledMenu = GameControls.Instance.MenuSelectWho;
 
             if (!Player.Controls.IsGamePadConnected)
             {
@@ -325,7 +325,7 @@ namespace MiGMadness.Screens
         private void PromptReconnectController()
         {
             ReconnectScreen reconnect = new ReconnectScreen();
-            reconnect.FadeColor = new Color(Color.White.R, Color.White.G, Color.White.B, 0);
+            reconnect.FadeColor = new Color(Color.White.R, Color.White.G, Color.White.B, (byte)0);
             reconnect.OnResume += new EventHandler(ReconnectScreen_OnResume);
             MiGMadnessGame.EnvironmentManager.DayNightCycle.DayNightCycleStop();
             PauseSounds();

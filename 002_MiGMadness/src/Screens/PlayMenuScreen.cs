@@ -86,9 +86,9 @@ namespace MiGMadness.Screens
                     // Flight school puts all four player slots in the F-86 Sabre whatever was
                     // chosen earlier.
                     MiGMadnessGame.PlayerManager[0].Vehicle = PlayerVehicle.F86Sabre;
-                    MiGMadnessGame.PlayerManager[1].Vehicle = PlayerVehicle.F86Sabre;
-                    MiGMadnessGame.PlayerManager[2].Vehicle = PlayerVehicle.F86Sabre;
-                    MiGMadnessGame.PlayerManager[3].Vehicle = PlayerVehicle.F86Sabre;
+                    MiGMadnessGame.PlayerManager[(PlayerIndex)1].Vehicle = PlayerVehicle.F86Sabre;
+                    MiGMadnessGame.PlayerManager[(PlayerIndex)2].Vehicle = PlayerVehicle.F86Sabre;
+                    MiGMadnessGame.PlayerManager[(PlayerIndex)3].Vehicle = PlayerVehicle.F86Sabre;
                     LoadingScreen.Load(ScreenManager, LoadFlightSchoolScreen, true, 0.0f);
                 }
             }

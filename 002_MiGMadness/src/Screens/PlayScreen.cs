@@ -1747,12 +1747,12 @@ public class PlayScreen : GameScreen {
             float pilotLife = renderAircraft.LifeOfPilot;
             byte secondaryAlpha = (CalcOpacityAlpha(MathHelper.Lerp(1f, 0.25f, healthBarHighlight)));
             byte itemsAlpha = (CalcOpacityAlpha(MathHelper.Lerp(1f, 0.25f, healthBarHighlight)));
-            Color colourHealthBarBackground = new Color(64, 64, 64, itemsAlpha);
+            Color colourHealthBarBackground = new Color(64, 64, 64, (int)itemsAlpha);
             Color healthBarColour;
             // Health bar colour: red below a third of life, yellow below two thirds, green above.
             if (pilotLife < 0.33f)
             {
-              healthBarColour = new Color(200, 0, 0, secondaryAlpha);
+              healthBarColour = new Color(200, 0, 0, (int)secondaryAlpha);
             }
             else
             {

@@ -9,13 +9,8 @@ using Microsoft.Xna.Framework.Net;
 using MiGMadness.GameStateManagement;
 using MiGMadness;
 using MiGMadness.Common.Menu;
-using MiGMadness.Achievements;
-using MiGMadness.Scoring;
 using MiGMadness.Messages;
-using MiGMadness.ContentTypes.Menu;
 using MiGMadness.Common;
-using MiGMadness.Common.Spatial;
-using SpynDoctor;
 
 namespace MiGMadness.Screens
 {

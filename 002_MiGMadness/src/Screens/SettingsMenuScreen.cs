@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 
 using MiGMadness.Common;
 using MiGMadness.Common.Extensions;
-using MiGMadness.Scripts;
 
 namespace MiGMadness.Screens
 {

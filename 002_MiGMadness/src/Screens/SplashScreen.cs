@@ -91,7 +91,7 @@ namespace MiGMadness.Screens
             
             ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
             // The texture rectangle is recomputed each frame from the live viewport and keeps the
             // image's aspect ratio, so the cached _bodyRegion is not used for drawing.
             Rectangle bodyRegion = LayoutManager.GetAspectCorrectRectForTexture(_splashTexture, PointAlignment.MiddleCenter, viewport);

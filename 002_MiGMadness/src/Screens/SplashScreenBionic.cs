@@ -115,7 +115,7 @@ namespace MiGMadness.Screens
 
 				float introLogoOffsetY = MathHelper.SmoothStep(125, 180, _animationPosition);
 				Vector2 introLogoPosition = center + SPLASH_SCALE * new Vector2(-45, introLogoOffsetY);
-				Color currentColor = new Color(255, 255, 255, TransitionAlpha);
+				Color currentColor = new Color(255, 255, 255, (int)TransitionAlpha);
 				Vector2 origin = new Vector2(_sharkTexture.Bounds.Center.X, _sharkTexture.Bounds.Center.Y);
 				// Rotation eases from 30 degrees to 20 degrees over the whole animation.
 				float introLogoOrigin = MathHelper.SmoothStep(MathHelper.ToRadians(30), MathHelper.ToRadians(20), _animationPosition);
@@ -135,7 +135,7 @@ namespace MiGMadness.Screens
 					Vector2 firstShapePosition = new Vector2(
 						center.X, 
 						center.Y + SPLASH_SCALE * MathHelper.SmoothStep(15,-20, _animationPosition));
-					currentColor = new Color(255, 255, 255, firstShapeAlpha);
+					currentColor = new Color(255, 255, 255, (int)firstShapeAlpha);
 					origin = new Vector2(_titleTexture.Bounds.Center.X, _titleTexture.Bounds.Center.Y);
 					// The title grows from scale 1.0 to 1.15 across the second part of the
 					// animation.

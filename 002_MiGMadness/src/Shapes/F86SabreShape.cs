@@ -74,7 +74,7 @@ namespace MiGMadness.Shapes
 
 					// Cockpit meshes in colour style get a tinted, softer highlight at one fifth
 					// of the rig's specular power.
-					if (mesh.Name.EndsWith ("Cockpit") && this.RenderStyle == RenderStyle.Colour) {
+					if (mesh.Name.EndsWith ("Cockpit") && this.RenderStyle == RenderStyle.Default) {
 						effect.SpecularColor = Color.Aquamarine.ToVector3 ();
 						// Desaturation 1 brings specular power to 0.
 						effect.SpecularPower = rig.SpecularPower * 0.2f * (1 - Desaturation);

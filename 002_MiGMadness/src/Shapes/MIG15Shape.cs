@@ -70,7 +70,7 @@ namespace MiGMadness.Shapes
                     currentEffect.DirectionalLight2.SpecularColor = lightingRig.DirectionalLight2.SpecularColor;
                     // The mesh is matched by its name suffix, so renaming the cockpit mesh in the
                     // asset loses this highlight.
-                    if (current.Name.EndsWith("Cockpit") && RenderStyle == ContentTypes.RenderStyle.Normal)
+                    if (current.Name.EndsWith("Cockpit") && RenderStyle == MiGMadness.RenderStyle.Default)
                     {
                         currentEffect.SpecularColor = Color.Aquamarine.ToVector3();
                         // Cockpit glass gets an aquamarine highlight at a fifth of the specular

@@ -44,7 +44,7 @@ namespace MiGMadness.Screens.Formations
 
 				var startYaw = 0f;
 
-				backAircraft.Respawn(startPosition, startYaw, flyForward: false, fromSpawner: false, playDelayed: false);
+				backAircraft.Respawn(startPosition, startYaw, clearParticles: false, resetSecondaryAmmo: false, enableInvulnerability: false);
 				backAircraft.BeginManeuverFlyToAngle(startYaw, ySpeed);
 				backAircraft.World.RegisterEntity(backAircraft);
 				aircraftInFormation.Add(backAircraft);

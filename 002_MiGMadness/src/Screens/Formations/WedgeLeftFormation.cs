@@ -7,7 +7,6 @@ using MiGMadness.ContentTypes;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MiGMadness.Screens.Menu;
 using MiGMadness.Characteristics;
 using MiGMadness.Shapes;
 
