@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using MiGMadness.Common;
 using MiGMadness.Environments;
 using MiGMadness.GameStateManagement;
@@ -112,6 +113,9 @@ namespace MiGMadness
             {
                 Components.Add(new FrameRateCounter(this) { ShowFPS = true });
             }
+
+            // A machine without pads can plug in virtual ones; every playing slot needs a pad.
+            VirtualGamePads.AttachFromEnvironment();
         }
 
         /// <summary>

@@ -56,19 +56,33 @@ namespace MiGMadness
             return MiGMadnessGame.EnvironmentManager.DayNightCycle.DirectionalLight0.DiffuseColor;
         }
 
-        public void LoadContent()
+        /// <summary>
+        /// Particles can be added from the start, even by a system that is never drawn; only
+        /// drawing needs the content.
+        /// </summary>
+        protected ParticleSystem()
         {
             InitializeSettings(_settings);
 
             _particles = new ParticleVertex[_settings.MaxParticles * 4];
-            ushort[] indices = new ushort[_settings.MaxParticles * 6];
             for (int i = 0; i < _settings.MaxParticles; i++)
             {
                 _particles[i * 4 + 0].Corner = new Short2(-1, -1);
                 _particles[i * 4 + 1].Corner = new Short2(1, -1);
                 _particles[i * 4 + 2].Corner = new Short2(1, 1);
                 _particles[i * 4 + 3].Corner = new Short2(-1, 1);
+            }
+        }
 
+        /// <summary>
+        /// Builds the buffers and loads the effect and texture. Live particles are sent to the new
+        /// vertex buffer on the next draw.
+        /// </summary>
+        public void LoadContent()
+        {
+            ushort[] indices = new ushort[_settings.MaxParticles * 6];
+            for (int i = 0; i < _settings.MaxParticles; i++)
+            {
                 indices[i * 6 + 0] = (ushort)(i * 4 + 0);
                 indices[i * 6 + 1] = (ushort)(i * 4 + 1);
                 indices[i * 6 + 2] = (ushort)(i * 4 + 2);
@@ -76,12 +90,12 @@ namespace MiGMadness
                 indices[i * 6 + 4] = (ushort)(i * 4 + 2);
                 indices[i * 6 + 5] = (ushort)(i * 4 + 3);
             }
-            _firstActiveParticle = _firstNewParticle = _firstFreeParticle = _firstRetiredParticle = 0;
 
             GraphicsDevice device = MiGMadnessGame.Instance.GraphicsDevice;
             _vertexBuffer = new DynamicVertexBuffer(device, ParticleVertex.VertexDeclaration, _particles.Length, BufferUsage.WriteOnly);
             _indexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, indices.Length, BufferUsage.WriteOnly);
             _indexBuffer.SetData(indices);
+            _firstNewParticle = _firstActiveParticle;
 
             LoadParticleEffect();
         }
@@ -166,8 +180,16 @@ namespace MiGMadness
             }
         }
 
+        /// <summary>
+        /// A system first used after its scene loaded its content loads it here.
+        /// </summary>
         public void Draw()
         {
+            if (_vertexBuffer == null)
+            {
+                LoadContent();
+            }
+
             GraphicsDevice device = MiGMadnessGame.Instance.GraphicsDevice;
 
             if (_firstNewParticle != _firstFreeParticle)
