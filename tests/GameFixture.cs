@@ -49,6 +49,13 @@ namespace MiGMadness.Tests
             {
                 Game = MiGMadnessGame.Instance;
                 Game.RunOneFrame();
+                FirstScreens = MiGMadnessGame.ScreenManager.GetScreens().Select(screen => screen.GetType()).ToArray();
+                // Exit is recorded, not carried out, so the one game lasts every test.
+                Game.Exiting += (sender, e) =>
+                {
+                    ExitRequests++;
+                    e.Cancel = true;
+                };
             });
 
             // MonoGame reads SDL's events in its own run loop, which stepping frame by frame skips,
@@ -61,6 +68,13 @@ namespace MiGMadness.Tests
         public MiGMadnessGame Game { get; private set; }
 
         public string SaveRoot { get; private set; }
+
+        /// <summary>
+        /// The screens the game opened itself at start.
+        /// </summary>
+        public Type[] FirstScreens { get; private set; }
+
+        public int ExitRequests { get; private set; }
 
         public void Invoke(Action action)
         {
@@ -133,7 +147,61 @@ namespace MiGMadness.Tests
                 }
                 Step();
             }
-            Assert.Fail("The game did not get there in " + maxFrames + " frames; top screen: " + Top.GetType().Name);
+            Assert.Fail("The game did not get there in " + maxFrames + " frames; screens: "
+                + string.Join(", ", Screens.Select(screen => screen.GetType().Name + " " + screen.ScreenState)));
+        }
+
+        /// <summary>
+        /// Gets past the logo and title if they are still up, or backs out to the main menu.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            for (int i = 0; i < 3000; i++)
+            {
+                GameScreen top = Top;
+                if (top.ScreenState != ScreenState.Active || top is Screens.SplashScreenBionic || top is Screens.ProgressScreen)
+                {
+                    Step();
+                }
+                else if (top is Screens.MainMenuScreen)
+                {
+                    return;
+                }
+                else
+                {
+                    Press(top is Screens.SplashScreen ? Keys.Enter : Keys.Escape);
+                }
+            }
+            Assert.Fail("The main menu did not come up; top screen: " + Top.GetType().Name);
+        }
+
+        /// <summary>
+        /// Moves down the main menu to the entry and selects it.
+        /// </summary>
+        public void ChooseFromMainMenu(int entry)
+        {
+            ToMainMenu();
+            for (int i = 0; i < 10 && ((Screens.MenuScreen)Top).SelectedEntry != entry; i++)
+            {
+                Press(Keys.Down, 1);
+            }
+            Press(Keys.Enter, 30);
+        }
+
+        /// <summary>
+        /// A screen's private state, for what it shows but does not expose.
+        /// </summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                {
+                    return (T)field.GetValue(target);
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         public void Dispose()

@@ -160,13 +160,12 @@ namespace MiGMadness.GameStateManagement
                 // If the screen is going away to die, it should transition off.
                 screenState = ScreenState.TransitionOff;
 
-                // The screen is removed once, when the fade-off ends. Clearing isExiting stops
-                // later updates from asking the manager to remove it again.
+                // The screen is removed once, when the fade-off ends. isExiting stays set, so the
+                // rest of this last update still sees the screen as exiting.
                 if (!UpdateTransition(gameTime, transitionOffTime, 1))
                 {
                     // When the transition finishes, remove the screen.
                     ScreenManager.RemoveScreen(this);
-                    isExiting = false;
                 }
             }
             else if (coveredByOtherScreen)

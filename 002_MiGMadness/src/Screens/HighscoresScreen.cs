@@ -147,7 +147,7 @@ namespace MiGMadness.Screens
                 // Reset page number...
                 _pageNumber = 1;
 
-                // Enum arithmetic assumes Player through Coop are consecutive values.
+                // Enum arithmetic assumes Solo through Coop are consecutive values.
                 _listType = _listType - 1;
                 LoadHighscores();
             }
