@@ -118,8 +118,11 @@ namespace MiGMadness.Tests
             _game.Press(Keys.B);
             var loading = Assert.IsType<LoadingScreen>(_game.Top);
 
-            // Play NOW cuts the hints short once the menus have gone.
+            // Next hint starts the countdown over; Play NOW cuts it short once the menus have gone.
             _game.StepUntil(() => GameFixture.Field<bool>(loading, "_loadingComplete"), 300);
+            _game.Step(60);
+            _game.Press(Keys.F1, 0);
+            Assert.True(GameFixture.Field<float>(loading, "_timeRemaining") > Constants.HintDurationSeconds - 0.1f);
             _game.Press(Keys.Enter, 30);
             _game.StepUntil(() => _game.Top is PlayScreen, 60);
             Assert.True(MiGMadnessGame.PlayerManager.IsSinglePlayer);
