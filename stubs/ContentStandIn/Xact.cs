@@ -75,12 +75,7 @@ namespace ContentStandIn
 
             using (var writer = new BinaryWriter(File.Create(path)))
             {
-                writer.Write(Encoding.ASCII.GetBytes("XGSF"));
-                writer.Write(ToolVersion);
-                writer.Write((ushort)42); // format version
-                writer.Write((ushort)0); // crc, not checked
-                writer.Write(0L); // last modified
-                writer.Write((byte)1); // platform
+                WriteHeader(writer, "XGSF", 42);
                 writer.Write((ushort)categories.Length);
                 writer.Write((ushort)variables.Length);
                 writer.Write((ushort)0);
@@ -196,12 +191,7 @@ namespace ContentStandIn
 
             using (var writer = new BinaryWriter(File.Create(path)))
             {
-                writer.Write(Encoding.ASCII.GetBytes("SDBK"));
-                writer.Write(ToolVersion);
-                writer.Write((ushort)43); // format version
-                writer.Write((ushort)0); // crc, not checked
-                writer.Write(0L); // last modified
-                writer.Write((byte)1); // platform
+                WriteHeader(writer, "SDBK", 43);
                 writer.Write((ushort)cues.Length); // simple cues
                 writer.Write((ushort)0); // complex cues
                 writer.Write((ushort)0);
@@ -268,6 +258,19 @@ namespace ContentStandIn
         /// <summary>
         /// Bank names are stored in 64 bytes, padded with zeros.
         /// </summary>
+        /// <summary>
+        /// The start shared by the settings and sound bank files.
+        /// </summary>
+        private static void WriteHeader(BinaryWriter writer, string magic, ushort formatVersion)
+        {
+            writer.Write(Encoding.ASCII.GetBytes(magic));
+            writer.Write(ToolVersion);
+            writer.Write(formatVersion);
+            writer.Write((ushort)0); // crc, not checked
+            writer.Write(0L); // last modified
+            writer.Write((byte)1); // platform
+        }
+
         private static void WriteFixedName(BinaryWriter writer, string name)
         {
             var bytes = new byte[64];

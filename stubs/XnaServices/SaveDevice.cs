@@ -44,7 +44,6 @@ namespace EasyStorage
             if (_promptPending)
             {
                 _promptPending = false;
-                Directory.CreateDirectory(RootDirectory);
                 IsReady = true;
                 if (DeviceSelected != null)
                 {

@@ -30,15 +30,14 @@ namespace Microsoft.Xna.Framework.Input
         private static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
         /// <summary>
-        /// Call once SDL is running, that is after the Game is constructed. Returns how many pads were
-        /// attached.
+        /// Call once SDL is running, that is after the Game is constructed.
         /// </summary>
-        public static int AttachFromEnvironment()
+        public static void AttachFromEnvironment()
         {
             int count;
             if (!int.TryParse(Environment.GetEnvironmentVariable("VIRTUAL_GAMEPADS"), out count))
             {
-                return 0;
+                return;
             }
 
             count = Math.Min(count, 4);
@@ -46,7 +45,6 @@ namespace Microsoft.Xna.Framework.Input
             {
                 Attach();
             }
-            return Math.Max(count, 0);
         }
 
         /// <summary>
