@@ -178,6 +178,7 @@ namespace MiGMadness
                                     {
                                         case ThreatZones.FrontAndAbove:
                                             degrees = (difAngle - aircraft.Angle);
+                                            _turnToAngle = aircraft.Angle + degrees;
                                             // A delay of zero means a target in front is re-aimed
                                             // at every frame.
                                             _timeToNextDirectionChange = 0;
@@ -188,6 +189,7 @@ namespace MiGMadness
                                             break;
                                         case ThreatZones.Front:
                                             degrees = (difAngle - aircraft.Angle);
+                                            _turnToAngle = aircraft.Angle + degrees;
                                             _timeToNextDirectionChange = 0;
                                             //if too far away, don't turn and shoot
                                             if (range > aircraft.ShootSystem.MaxRange * ShootMaxRangeScaleThreatFront)
@@ -211,7 +213,7 @@ namespace MiGMadness
                                                 // same frame.
                                                 if ((range > aircraft.ShootSecondarySystem.MinRange) && (threatAircraft != null) &&
                                                     (threatAircraft.AircraftState == AircraftState.NormalFlight) && 
-                                                    (aircraft.SecondaryAmmo >= 0))
+                                                    (aircraft.SecondaryAmmo > 0))
                                                 {
                                                     _shootSecondary = (RandomHelper.GetRandomFloat(0, 1f) >= _secondaryShotChance);
                                                     if (_shootSecondary)
@@ -223,6 +225,7 @@ namespace MiGMadness
                                             break;
                                         case ThreatZones.FrontAndBelow:
                                             degrees = (difAngle - aircraft.Angle);
+                                            _turnToAngle = aircraft.Angle + degrees;
                                             _timeToNextDirectionChange = 0;
                                             if (range > aircraft.ShootSystem.MaxRange * FullThrottleMaxRangeScaleThreatFront)
                                             {
@@ -308,7 +311,7 @@ namespace MiGMadness
                                             (RandomHelper.GetRandomFloat(0, 1f) >= aircraft.GunTemperature));
                                         if ((range > aircraft.ShootSecondarySystem.MinRange) && (threatAircraft != null) &&
                                             (threatAircraft.AircraftState == AircraftState.NormalFlight) && 
-                                            (aircraft.SecondaryAmmo >= 0))
+                                            (aircraft.SecondaryAmmo > 0))
                                         {
                                             _shootSecondary = (RandomHelper.GetRandomFloat(0, 1f) >= _secondaryShotChance);
                                             if (_shootSecondary)
