@@ -146,6 +146,14 @@ namespace MiGMadness.Tests
 
             int lives = PlayerOne.Lives;
             _game.StepUntil(() => !aircraft.IsInvulnerable, 600);
+            _game.Invoke(() =>
+            {
+                // Rolled past three quarters of a turn, a crash rolls on to 450 degrees.
+                aircraft.Rotation.X = MathHelper.ToRadians(300f);
+                aircraft.Life = AircraftInGame.LifeOfPilotFloor;
+                aircraft.TakeDamage(0.1f, null, true);
+            });
+            Assert.Equal(MathHelper.ToRadians(450f), GameFixture.Field<Vector3>(aircraft, "_rotationLerpTarget").X, 4);
             _game.Invoke(() => aircraft.TakeDamage(10f, null, true));
             _game.StepUntil(() => PlayerOne.Lives == lives - 1 && aircraft.IsAlive, 900);
 

@@ -1306,7 +1306,7 @@ namespace MiGMadness
             // compared threshold. Y aims at 0 or 360. The lerp distance is the length between the
             // current and goal rotations.
             float goalX, goalY, goalZ;
-            if (Rotation.X > 360 - 90)
+            if (Rotation.X > MathHelper.ToRadians(360 - 90))
             {
                 goalX = MathHelper.ToRadians(360 + 90);
             }
@@ -1314,7 +1314,7 @@ namespace MiGMadness
             {
                 goalX = MathHelper.ToRadians(0 + 90);
             }
-            if (Rotation.Y > 180f)
+            if (Rotation.Y > MathHelper.ToRadians(180f))
             {
                 goalY = MathHelper.ToRadians(360f);
             }
@@ -1322,7 +1322,7 @@ namespace MiGMadness
             {
                 goalY = MathHelper.ToRadians(0f);
             }
-            if (Rotation.Z > 360 - 90)
+            if (Rotation.Z > MathHelper.ToRadians(360 - 90))
             {
                 goalZ = MathHelper.ToRadians(360 + 90);
             }
