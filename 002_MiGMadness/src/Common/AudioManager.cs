@@ -172,7 +172,7 @@ namespace MiGMadness.Common
 		}
 
 		/// <summary>
-		/// Drops every cue from tracking; only those already stopped are disposed here.
+		/// Stops every tracked cue, disposes it and drops it from tracking.
 		/// </summary>
 		public void SilenceAllCues()
 		{
@@ -180,11 +180,12 @@ namespace MiGMadness.Common
 			{
 				var cue3D = _activeCues3D[0];
 
-				if (cue3D.Cue.IsStopped)
+				if (!cue3D.Cue.IsStopped)
 				{
-					cue3D.Cue.Dispose();
-					_cuePool3D.Push(cue3D);
+					cue3D.Cue.Stop(AudioStopOptions.Immediate);
 				}
+				cue3D.Cue.Dispose();
+				_cuePool3D.Push(cue3D);
 
 				_activeCues3D.RemoveAt(0);
 			}
@@ -193,10 +194,11 @@ namespace MiGMadness.Common
 			{
 				var cue = _activeCues[0];
 
-				if (cue.IsStopped)
+				if (!cue.IsStopped)
 				{
-					cue.Dispose();
+					cue.Stop(AudioStopOptions.Immediate);
 				}
+				cue.Dispose();
 
 				_activeCues.RemoveAt(0);
 			}
