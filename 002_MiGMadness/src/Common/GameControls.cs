@@ -357,7 +357,7 @@ namespace MiGMadness.Common
         {
             get
             {
-                if (KeyboardHelper.Instance.F1) return true;
+                if (KeyboardHelper.Instance.F1Pressed) return true;
 
                 for (int i = 0; i < _playerControls.Length; i++)
                 {
