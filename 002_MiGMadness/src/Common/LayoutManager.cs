@@ -833,10 +833,10 @@ namespace MiGMadness.Common
             float rectAspect = (float)rect.Width / (float)rect.Height;
             float toFitRectAspect = (float)toFitRect.Width / (float)toFitRect.Height;
 
-            if (rectAspect <= toFitRectAspect)
+            if (rectAspect >= toFitRectAspect)
             {
                 float aspectScale = (float)toFitRect.Width / (float)rect.Width;
-                int width = (int)((float)rect.Width * aspectScale / toFitRectAspect + 0.5f);
+                int width = (int)((float)rect.Width * aspectScale / rectAspect + 0.5f);
                 int height = (int)((float)rect.Width * aspectScale);
                 int y = (toFitRect.Height - width) / 2;
 
@@ -845,7 +845,7 @@ namespace MiGMadness.Common
             else
             {
                 float aspectScale = (float)toFitRect.Height / (float)rect.Height;
-                int width = (int)((float)rect.Height * aspectScale * toFitRectAspect + 0.5f);
+                int width = (int)((float)rect.Height * aspectScale * rectAspect + 0.5f);
                 int height = (int)((float)rect.Height * aspectScale);
                 int x = (toFitRect.Width - width) / 2;
 
