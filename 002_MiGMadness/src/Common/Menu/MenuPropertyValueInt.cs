@@ -21,6 +21,10 @@ namespace MiGMadness.Common.Menu
         /// This is the rate of change in units per second of held input, not the step per press.
         /// </summary>
         private float _adjustmentPerSecond = 10f;
+        /// <summary>
+        /// The part of the held adjustment that has not yet been applied to the integer value.
+        /// </summary>
+        private double _pendingFraction = 0.0;
         #endregion
 
         #region Constructors
@@ -52,17 +56,19 @@ namespace MiGMadness.Common.Menu
             double adjustment = _adjustmentPerSecond * secondsDelta;
             // The sum is computed as a double, so it cannot overflow before it is compared with
             // _maxValue.
-            double result = this.Value + adjustment;
+            double result = this.Value + _pendingFraction + adjustment;
             // A result above the maximum is set to exactly the maximum.
             if (result > _maxValue)
             {                
                 this.Value = _maxValue;
+                _pendingFraction = 0.0;
             }
             else
             {
                 // Convert.ToInt32 rounds to the nearest integer, with halves going to the even
                 // value. It does not truncate.
                 this.Value = Convert.ToInt32(result);
+                _pendingFraction = result - this.Value;
             }
             base.Increment(gameTime);
         }
@@ -74,16 +80,18 @@ namespace MiGMadness.Common.Menu
         {
             double secondsDelta = gameTime.ElapsedGameTime.TotalSeconds;
             double adjustment = _adjustmentPerSecond * secondsDelta;
-            double result = this.Value - adjustment;
+            double result = this.Value + _pendingFraction - adjustment;
             // A result below the minimum is set to exactly the minimum, just as Increment does
             // with the maximum.
             if (result < _minValue)
             {                
                 this.Value = _minValue;
+                _pendingFraction = 0.0;
             }
             else
             {
                 this.Value = Convert.ToInt32(result);
+                _pendingFraction = result - this.Value;
             }
             base.Decrement(gameTime);
         }
