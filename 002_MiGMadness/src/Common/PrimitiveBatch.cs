@@ -60,7 +60,7 @@ namespace MiGMadness.Common
             {
                 if (vertexDeclaration != null)
                 {
-                    vertexDeclaration.Dispose();
+                    vertexDeclaration = null;
                 }
                 if (_basicEffect != null)
                 {
@@ -154,6 +154,7 @@ namespace MiGMadness.Common
                 int primitiveCount = positionInBuffer / numVertsPerPrimitive;
 
 
+                _basicEffect.CurrentTechnique.Passes[0].Apply();
                 device.DrawUserPrimitives(primitiveType, vertices, 0, primitiveCount);
 
             // Resetting the position after drawing lets the next AddVertex start again at the
