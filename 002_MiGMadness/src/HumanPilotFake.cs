@@ -247,7 +247,7 @@ namespace MiGMadness
 													// 150 (the 0.5 scale) and zero inside it.
 													Throttle = range > aircraft.ShootSystem.MaxRange * FullThrottleMaxRangeScaleThreatFront ? 1f : 0f;
 													Shoot = aircraft.GunTemperature < 0.9f || RandomHelper.GetRandomFloat(0f, 1f) >= aircraft.GunTemperature;
-													if (range > aircraft.ShootSecondarySystem.MinRange && enemy != null && enemy.AircraftState == AircraftState.NormalFlight && aircraft.SecondaryAmmo >= 0)
+													if (range > aircraft.ShootSecondarySystem.MinRange && enemy != null && enemy.AircraftState == AircraftState.NormalFlight && aircraft.SecondaryAmmo > 0)
 													{
 														// Secondary fires on roughly half of the eligible
 														// updates, and the gun is held whenever it does.
@@ -274,6 +274,10 @@ namespace MiGMadness
 											_timeOfLastDirectionChange = gameTime.TotalGameTime.TotalMilliseconds;
 											_timeToNextDirectionChange = 1000;
 											break;
+									}
+									if (proposedDirectionChange != 0)
+									{
+										TurnToAngle = aircraft.Angle + proposedDirectionChange;
 									}
 								}
 							}
@@ -361,7 +365,7 @@ namespace MiGMadness
 											// case, which cuts it to zero.
 											Throttle = range > aircraft.ShootSystem.MaxRange * FullThrottleMaxRangeScaleThreatFront ? 1 : CruiseThrottle;
 											Shoot = aircraft.GunTemperature < 0.9f || RandomHelper.GetRandomFloat(0f, 1f) >= aircraft.GunTemperature;
-											if (range > aircraft.ShootSecondarySystem.MinRange && enemy != null && enemy.AircraftState == AircraftState.NormalFlight && aircraft.SecondaryAmmo >= 0)
+											if (range > aircraft.ShootSecondarySystem.MinRange && enemy != null && enemy.AircraftState == AircraftState.NormalFlight && aircraft.SecondaryAmmo > 0)
 											{
 												ShootSecondary = RandomHelper.GetRandomFloat(0f, 1f) >= _secondaryShotChance;
 												if (ShootSecondary)
