@@ -39,6 +39,7 @@ namespace MiGMadness
 						{
 							// stopping the paused cue lets the next resume start the new theme
                             _musicCue.Stop(AudioStopOptions.AsAuthored);
+                            _musicCue = null;
 						}
 					}
 				}
