@@ -112,6 +112,8 @@ namespace MiGMadness.Tests
             Assert.Equal(PlayerVehicle.MIG15USA, PlayerOne.Vehicle);
             _game.Press(Keys.B);
             Assert.Equal(LobbyPlayerState.Customize, states[0]);
+            _game.Press(Keys.F1);
+            Assert.Equal(LobbyPlayerState.Customize, states[0]);
 
             _game.Press(Keys.Down);
             Assert.Equal(PlayerVehicle.F86Sabre, PlayerOne.Vehicle);

@@ -287,9 +287,9 @@ namespace MiGMadness.Screens
 					}
 					case LobbyPlayerState.Customize:
 					{
-						// Cancel or Start drops the player back to Inactive. The model is rebuilt
+						// Cancel drops the player back to Inactive. The model is rebuilt
 						// from the current vehicle so it pulses as the slot leaves.
-						if(p.Controls.MenuCancel || p.Controls.StartPressed)
+						if(p.Controls.MenuCancel)
 						{
 							PlayMenuClick();
 							this.ChangeMenuAircraft(ref aircraft, p.Vehicle);
