@@ -233,10 +233,10 @@ namespace MiGMadness.Screens
         {
             // This reports the wave time minus the bonus time. For example, 40 seconds taken with
             // a 30 second bonus gives 10.
-            var timeRemaining = _waveTimeTaken - WaveBonusTime;
+            var timeOverBonus = _waveTimeTaken - WaveBonusTime;
             if (OnWaveDefeated != null)
             {
-                OnWaveDefeated.Invoke(this, new DirectorEventArgs(_wave, 0, timeRemaining));
+                OnWaveDefeated.Invoke(this, new DirectorEventArgs(_wave, 0, timeOverBonus));
             }
         }
 
