@@ -42,7 +42,7 @@ namespace MiGMadness.Screens.Formations
             float degreesToPointAtPlayer = 0;
             // The value passed to BeginManeuverFlyToAngle goes from 2 at difficulty 0 to 1.5 at
             // difficulty 1.
-            float flySpending = MathHelper.Lerp(2f, 1.5f, difficulty);
+            float duration = MathHelper.Lerp(2f, 1.5f, difficulty);
 
             baseAngleJitter *= Common.RandomHelper.GetNegate();
  
@@ -77,7 +77,7 @@ namespace MiGMadness.Screens.Formations
                 degreesToPointAtPlayer %= 360;
 
                 enemy.Respawn(position, degreesToPointAtPlayer, false, false, false);
-                enemy.BeginManeuverFlyToAngle(degreesToPointAtPlayer, flySpending);
+                enemy.BeginManeuverFlyToAngle(degreesToPointAtPlayer, duration);
 
                 enemy.World.RegisterEntity(enemy); // Register in world
 

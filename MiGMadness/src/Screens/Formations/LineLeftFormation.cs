@@ -19,9 +19,9 @@ namespace MiGMadness.Screens.Formations
 		{
 			var count = 0;
 			// Higher difficulty starts the column closer and slower, e.g. difficulty 0.5 gives
-			// xOffset 65 and ySpeed 2.5.
+			// xOffset 65 and duration 2.5.
 			var xOffset = MathHelper.Lerp(70, 60f, difficulty);
-			var ySpeed = MathHelper.Lerp(3f, 2f, difficulty);
+			var duration = MathHelper.Lerp(3f, 2f, difficulty);
 			for (; count < formationSize; count++)
 			{
 				var backAircraft = Director.Add();
@@ -45,7 +45,7 @@ namespace MiGMadness.Screens.Formations
 				var startYaw = 0f;
 
 				backAircraft.Respawn(startPosition, startYaw, clearParticles: false, resetSecondaryAmmo: false, enableInvulnerability: false);
-				backAircraft.BeginManeuverFlyToAngle(startYaw, ySpeed);
+				backAircraft.BeginManeuverFlyToAngle(startYaw, duration);
 				backAircraft.World.RegisterEntity(backAircraft);
 				aircraftInFormation.Add(backAircraft);
 			}

@@ -24,9 +24,9 @@ namespace MiGMadness.Screens.Formations
 
             i = 0;
             // Difficulty runs from 0 to 1. Harder spawns the line closer (70 down to 60 units
-            // away) and changes the flyDirection argument from 3 to 2.
+            // away) and changes the duration argument from 3 to 2.
             aircraftDistance = MathHelper.Lerp(70f, 60f, difficulty);
-            float flyDirection = MathHelper.Lerp(3f, 2f, difficulty);
+            float duration = MathHelper.Lerp(3f, 2f, difficulty);
             
             // formationSize is a float, so a fractional size rounds up. For example, 6.5 spawns 7
             // aircraft.
@@ -61,7 +61,7 @@ namespace MiGMadness.Screens.Formations
                 respawnAngle = 270;
 
                 aircraft.Respawn(position, respawnAngle, false, false, false);
-                aircraft.BeginManeuverFlyToAngle(respawnAngle, flyDirection);
+                aircraft.BeginManeuverFlyToAngle(respawnAngle, duration);
                 aircraft.World.RegisterEntity(aircraft);
                 aircraftInFormation.Add(aircraft);
             }

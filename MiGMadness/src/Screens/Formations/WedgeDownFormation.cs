@@ -20,7 +20,7 @@ namespace MiGMadness.Screens.Formations
         {
             int i = 0;
             float distanceInFront = MathHelper.Lerp(70, 60, difficulty);
-            float during = MathHelper.Lerp(3, 2, difficulty);
+            float duration = MathHelper.Lerp(3, 2, difficulty);
             for (; i < formationSize; i++)
             {
                 // The loop stops early when the director has no more aircraft, so the list may end
@@ -45,7 +45,7 @@ namespace MiGMadness.Screens.Formations
 
                 float angle = 90;
                 aircraft.Respawn(startPos, angle, false, false, false);
-                aircraft.BeginManeuverFlyToAngle(angle, during);
+                aircraft.BeginManeuverFlyToAngle(angle, duration);
                 aircraft.World.RegisterEntity(aircraft);
                 aircraftInFormation.Add(aircraft);
             }
@@ -68,7 +68,7 @@ namespace MiGMadness.Screens.Formations
         {
             int i = 0;
             float distanceInFront = MathHelper.Lerp(70, 60, difficulty);
-            float during = MathHelper.Lerp(3, 2, difficulty);
+            float duration = MathHelper.Lerp(3, 2, difficulty);
             for (; i < formationSize; i++)
             {
                 AircraftInGame aircraft = Director.Add();
@@ -91,7 +91,7 @@ namespace MiGMadness.Screens.Formations
 
                 float angle = 180;
                 aircraft.Respawn(startPos, angle, false, false, false);
-                aircraft.BeginManeuverFlyToAngle(angle, during);
+                aircraft.BeginManeuverFlyToAngle(angle, duration);
                 aircraft.World.RegisterEntity(aircraft);
                 aircraftInFormation.Add(aircraft);
             }

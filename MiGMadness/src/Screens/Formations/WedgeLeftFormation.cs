@@ -33,7 +33,7 @@ namespace MiGMadness.Screens.Formations
 			// V axis angles in this formation kick off-centre so this is dithered toward the player's flight path as difficulty
 			// increases.
 			float offsetZ = MathHelper.Lerp(70, 60, difficulty);
-			float targetAngle = MathHelper.Lerp(3, 2, difficulty);
+			float duration = MathHelper.Lerp(3, 2, difficulty);
             while (index < formationSize)
             {
                 AircraftInGame aircraft = this.Director.Add();
@@ -57,7 +57,7 @@ namespace MiGMadness.Screens.Formations
 				startPosition += new Vector3(playerCentre.X, playerCentre.Y, Constants.AircraftPositionCentreZ);
                 float startRotation = 0;
                 aircraft.Respawn(startPosition, startRotation, false, false, false);
-				aircraft.BeginManeuverFlyToAngle(startRotation, targetAngle);
+				aircraft.BeginManeuverFlyToAngle(startRotation, duration);
                 // Respawn and the maneuver are set up before registration, so the world never sees
                 // an aircraft that is not yet placed.
                 aircraft.World.RegisterEntity(aircraft);
@@ -86,7 +86,7 @@ namespace MiGMadness.Screens.Formations
 			// V axis angles in this formation kick off-centre so this is dithered toward the player's flight path as difficulty
 			// increases.
 			float offsetX = MathHelper.Lerp(70, 60, difficulty);
-			float targetAngle = MathHelper.Lerp(3, 2, difficulty);
+			float duration = MathHelper.Lerp(3, 2, difficulty);
             while (index < formationSize)
             {
                 AircraftInGame aircraft = this.Director.Add();
@@ -105,7 +105,7 @@ namespace MiGMadness.Screens.Formations
 				startPosition += new Vector3(playerCentre.X, playerCentre.Y, Constants.AircraftPositionCentreZ);
                 float startRotation = 90;
                 aircraft.Respawn(startPosition, startRotation, false, false, false);
-				aircraft.BeginManeuverFlyToAngle(startRotation, targetAngle);
+				aircraft.BeginManeuverFlyToAngle(startRotation, duration);
                 aircraft.World.RegisterEntity(aircraft);
                 aircraftInFormation.Add(aircraft);
                 ++index;

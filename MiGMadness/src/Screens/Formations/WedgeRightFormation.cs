@@ -18,7 +18,7 @@ namespace MiGMadness.Screens.Formations
 			// Higher difficulty packs the wedge tighter: 70 units apart at difficulty 0, 60 at
 			// difficulty 1.
 			float aircraftSeparationBetweenPlanes = MathHelper.Lerp(70f, 60f, difficulty);
-			float lerpLimit = MathHelper.Lerp(3f, 2f, difficulty);
+			float duration = MathHelper.Lerp(3f, 2f, difficulty);
 
 			// set up default formation and flight models
 			for (; i < formationSize; i++)
@@ -49,7 +49,7 @@ namespace MiGMadness.Screens.Formations
                 // flies as one block.
                 float angle = 180f;
                 aircraftInGame.Respawn(position, angle, false, false, false);
-                aircraftInGame.BeginManeuverFlyToAngle(angle, lerpLimit);
+                aircraftInGame.BeginManeuverFlyToAngle(angle, duration);
                 // The aircraft is registered with the world only after Respawn has placed it and
                 // set its maneuver.
                 aircraftInGame.World.RegisterEntity(aircraftInGame);

@@ -23,10 +23,10 @@ namespace MiGMadness.Screens.Formations
             int count = 0;
 
             // Difficulty is expected in 0..1. At 0 the wedge sits 70 units below the player centre
-            // and flies at 3; at 1 it sits 60 below and flies at 2.
+            // and turns for 3 s; at 1 it sits 60 below and turns for 2 s.
             float yDivision = MathHelper.Lerp(70.0f, 60.0f, difficulty);
 
-            float formationSpeed = MathHelper.Lerp(3.0f, 2.0f, difficulty);
+            float duration = MathHelper.Lerp(3.0f, 2.0f, difficulty);
 
             // Add all our pilots to the roster.
             while (count < formationSize)
@@ -57,7 +57,7 @@ namespace MiGMadness.Screens.Formations
                 float xAngle = 270.0f;
 
                 aircraftInFF.Respawn(pos, xAngle, false, false, false);
-                aircraftInFF.BeginManeuverFlyToAngle(xAngle, formationSpeed);
+                aircraftInFF.BeginManeuverFlyToAngle(xAngle, duration);
                 // Registration comes after Respawn, so the World records the aircraft's team
                 // vehicle and files it as human or enemy.
                 aircraftInFF.World.RegisterEntity(aircraftInFF);
