@@ -512,12 +512,12 @@ namespace MiGMadness
         {
             // Reuses this plane's own item list to avoid allocating each frame, and removes this
             // plane so it is not listed as its own neighbour.
-            GeoGridItems axGeoGridItems = this.GeoGridItems; // allocate once and re-use
-            World.GeoGridManager.GetItemsRadius(this.GeoGridReference, World.GeoGridManager.GridSize * 2, ref axGeoGridItems);
-            axGeoGridItems.Remove(this);
+            GeoGridItems geoGridItems = this.GeoGridItems; // allocate once and re-use
+            World.GeoGridManager.GetItemsRadius(this.GeoGridReference, World.GeoGridManager.GridSize * 2, ref geoGridItems);
+            geoGridItems.Remove(this);
 
             Color color;
-            foreach (IEntity entity in axGeoGridItems)
+            foreach (IEntity entity in geoGridItems)
             {
                 color = Color.White; // default
                 if (entity is AircraftInGame)
@@ -555,8 +555,8 @@ namespace MiGMadness
             {
                 case AircraftState.Crashing:
                     // Take damage
-                    float shotToldMagnitude = AircraftCrashingDamagePerSecond * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    bool dead = TryTakeDamage(shotToldMagnitude, _killer);
+                    float crashDamage = AircraftCrashingDamagePerSecond * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    bool dead = TryTakeDamage(crashDamage, _killer);
                     if (dead)
                     {
                         BeginExplode(_killer);
@@ -564,7 +564,7 @@ namespace MiGMadness
                     }
                     else
                     {
-                        TakeDamage(shotToldMagnitude, _killer, false);
+                        TakeDamage(crashDamage, _killer, false);
                     }
 
                     // Rotate Earthward

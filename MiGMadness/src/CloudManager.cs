@@ -23,7 +23,7 @@ namespace MiGMadness
         private float _depth = 40f;
         private int _maxNumberOfClouds = 10;
         private float _spread = 60f;
-        private float _xPositionMax = 40;
+        private float _zPositionMax = 40;
         private float _zPositionMin = 1;
 
         public CloudManager(CloudManagerType cloudManagerType)
@@ -42,9 +42,9 @@ namespace MiGMadness
         public CloudManagerType CloudManagerType { get { return _cloudManagerType; } set { _cloudManagerType = value; } }
         public float ZPositionMin { get { return _zPositionMin; } set { _zPositionMin = value; } }
         /// <summary>
-        /// ZPositionMax reads and writes _xPositionMax, which BuildCloud uses as the far Z bound.
+        /// ZPositionMax reads and writes _zPositionMax, which BuildCloud uses as the far Z bound.
         /// </summary>
-        public float ZPositionMax { get { return _xPositionMax; } set { _xPositionMax = value; } }
+        public float ZPositionMax { get { return _zPositionMax; } set { _zPositionMax = value; } }
         public float Spread { get { return _spread; } set { _spread = value; } }
         public float Depth { get { return _depth; } set { _depth = value; } }
         public int MaxNumberOfClouds { get { return _maxNumberOfClouds; } set { _maxNumberOfClouds = value; } }
@@ -59,7 +59,7 @@ namespace MiGMadness
 
             // Loop flag: keep rebuilding while the new Z is already taken, so every living cloud
             // has a distinct depth.
-            bool ttl = true;
+            bool zTaken = true;
             // Next returns 0 to count-1, so adding 1 makes the enum range 1 to CloudsTypesCount.
             int r = RandomHelper.Rand.Next(Constants.CloudsTypesCount) + 1; //returns 0 - till n-1
             CloudTypes cloudType = (CloudTypes)r;      
@@ -67,11 +67,11 @@ namespace MiGMadness
             try
             {
                 // Z is a random float, so a collision is unlikely and the loop normally runs once.
-                while (ttl)
+                while (zTaken)
                 {
                     
                     BuildCloud(cloud, cloudType, cloudsCentre, randomizeAge);
-                    ttl = _cloudsZIndex.Contains(cloud.Position.Z);
+                    zTaken = _cloudsZIndex.Contains(cloud.Position.Z);
                 } 
             }
             finally
@@ -100,7 +100,7 @@ namespace MiGMadness
 
             Vector3 pos2 = cloudsCentre;
             pos2 = pos2 + new Vector3(_spread,_spread,0) ;
-            pos2.Z = _xPositionMax;
+            pos2.Z = _zPositionMax;
 
             Vector3 cloudPosition = RandomHelper.GetRandomVector3(pos1, pos2, false);
             Vector3 cloudScale = RandomHelper.GetRandomVector3(new Vector3(40, 40, 1), new Vector3(70, 55, 1), false); 

@@ -16,10 +16,10 @@ namespace MiGMadness.Common
         /// </summary>
         static RandomHelper()
         {
-            DateTime rng = DateTime.Now;
+            DateTime now = DateTime.Now;
             // The seed is the current second plus the current hour, which gives a value from 0 to
             // 82.
-            _rand = new Random(Convert.ToInt32(rng.Second + DateTime.Now.Hour));
+            _rand = new Random(Convert.ToInt32(now.Second + DateTime.Now.Hour));
         }
         #endregion Constructors
 

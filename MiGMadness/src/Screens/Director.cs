@@ -461,11 +461,11 @@ namespace MiGMadness.Screens
             aircraftCreated = _newFormationAircraft.Count();
 
             // Spread rockets
-            var plane1 = _newFormationAircraft.ToList();
+            var aircraftForRockets = _newFormationAircraft.ToList();
             // The rocket total is rounded from the average. For example, 5 aircraft at 1.3 rockets
             // each gives round(6.5), which under banker's rounding is 6.
             var rockets = (Int32)Math.Round(aircraftCreated * this._averageRocketsPerPlaneCount, 0);
-            var planesRemaining = plane1.Count;
+            var planesRemaining = aircraftForRockets.Count;
 
             // Each rocket goes to a random aircraft. An aircraft leaves the draw once it reaches
             // RocketCapAI. The loop stops when the rockets run out or every aircraft is full, and
@@ -473,22 +473,22 @@ namespace MiGMadness.Screens
             while (rockets > 0 && planesRemaining > 0)
             {
                 var testPlaneRocket = RandomHelper.GetRandomInt(0, planesRemaining);
-                var rocketPlane = plane1[testPlaneRocket];
+                var rocketPlane = aircraftForRockets[testPlaneRocket];
 
                 rocketPlane.SecondaryAmmo += 1;
 
                 rockets--;
                 if (rocketPlane.SecondaryAmmo >= Constants.RocketCapAI)
                 {
-                    plane1.Remove(rocketPlane);
+                    aircraftForRockets.Remove(rocketPlane);
                     planesRemaining--;
                 }
             }
 
             // Spread Ace AI Pilots
-            var plane2 = _newFormationAircraft.ToList();
+            var aircraftForPilots = _newFormationAircraft.ToList();
             var aceAircraftRemaining = aceAircraftInFormation;
-            var aircraftRemaining = plane2.Count;
+            var aircraftRemaining = aircraftForPilots.Count;
 
             // Every aircraft is reconfigured here, because pooled aircraft may still carry ace
             // settings from a past wave. Aces are picked at random first. The rest are then taken
@@ -498,7 +498,7 @@ namespace MiGMadness.Screens
                 if (aceAircraftRemaining > 0)
                 {
                     int testPlaneAce = RandomHelper.GetRandomInt(0, aircraftRemaining);
-                    var aceAircraft = plane2[testPlaneAce];
+                    var aceAircraft = aircraftForPilots[testPlaneAce];
                     var pilotAce = aceAircraft.Pilot as AIPilot;
 
                     aceAircraft.PlayerVehicle = PlayerVehicle.MIG15b;
@@ -511,14 +511,14 @@ namespace MiGMadness.Screens
                     pilotAce.CruiseThrottle = 0.5f;
                     pilotAce.DodgeThrottle = 0.9f;
 
-                    plane2.Remove(aceAircraft);
+                    aircraftForPilots.Remove(aceAircraft);
 
                     aircraftRemaining--;
                     aceAircraftRemaining--;
                 }
                 else
                 {
-                    var nonAceAircraft = plane2[0];
+                    var nonAceAircraft = aircraftForPilots[0];
                     var nonAcePilot = nonAceAircraft.Pilot as AIPilot;
 
                     nonAceAircraft.PlayerVehicle = PlayerVehicle.MIG15;
@@ -531,7 +531,7 @@ namespace MiGMadness.Screens
                     nonAcePilot.CruiseThrottle = 0.0f;
                     nonAcePilot.DodgeThrottle = 0.75f;
 
-                    plane2.Remove(nonAceAircraft);
+                    aircraftForPilots.Remove(nonAceAircraft);
 
                     aircraftRemaining--;
                 }

@@ -152,16 +152,16 @@ namespace MiGMadness.Screens
 				Vector3 target = new Vector3((float)bodyRegion.Center.X, (float)bodyRegion.Center.Y, 1f);
 				Vector3 position = MiGMadnessGame.EntireViewport.Unproject(source, MiGMadnessGame.PlayerManager.Camera.Projection, MiGMadnessGame.PlayerManager.Camera.View, Matrix.Identity);
 				Vector3 position2 = MiGMadnessGame.EntireViewport.Unproject(target, MiGMadnessGame.PlayerManager.Camera.Projection, MiGMadnessGame.PlayerManager.Camera.View, Matrix.Identity);
-				Vector3 vector2 = position2 - position;
-				if (vector2 != Vector3.Zero)
+				Vector3 rayDirection = position2 - position;
+				if (rayDirection != Vector3.Zero)
 				{
-					vector2.Normalize();
+					rayDirection.Normalize();
 				}
 				// Moves along the unit ray by the gap between the near-plane point's Z and -40.
 				// This places each aircraft roughly at depth -40 while staying under its column's
 				// centre on screen.
 				float zDistance = -40f - position.Z;
-				Vector3 menuAircraftPosition = position + vector2 * zDistance;
+				Vector3 menuAircraftPosition = position + rayDirection * zDistance;
 
 				// Every slot gets an aircraft, even inactive ones, so indices in _lobbyAircraft
 				// and the scene always exist. Draw only renders the active ones.

@@ -175,10 +175,10 @@ namespace MiGMadness.Screens
 
 			var viewport = ScreenManager.GraphicsDevice.Viewport;
 			// Menu entries start at 40% of the width and 30% of the height.
-			var fullning = viewport.Width*0.4f;
+			var startX = viewport.Width*0.4f;
 
 			// Start at 40% of the width and 30% of the height of the screen
-			var position = new Vector2(fullning, ScreenManager.GraphicsDevice.Viewport.Height*0.3f);
+			var position = new Vector2(startX, ScreenManager.GraphicsDevice.Viewport.Height*0.3f);
 			var viewportSize = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height);
 			// --- this bit offsets our position based on the menu transitioning on or off
 			var uiOffset = (float)Math.Pow(TransitionPosition, 2);

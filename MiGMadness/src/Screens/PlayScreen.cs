@@ -308,11 +308,11 @@ public class PlayScreen : GameScreen {
       for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
       {
         int playerIndexInt = (int)playerIndex;
-        Rectangle hudPanelIndex = _playerHUDRegions[playerIndexInt, 0];
+        Rectangle hudPanelRegion = _playerHUDRegions[playerIndexInt, 0];
 
         Rectangle[,] hudAreaSubSet = LayoutManager.Instance.GetCellRectangles(new string[] { "*", "0.33" },
                                                                               new string[] { "0.1", "*", "0.33" },
-                                                                              hudPanelIndex);
+                                                                              hudPanelRegion);
         _playerHUDNameRegions[playerIndexInt] = hudAreaSubSet[0, 0];
         _playerHUDScoreRegions[playerIndexInt] = hudAreaSubSet[0, 1];
         _playerHUDAvatarRegions[playerIndexInt] = hudAreaSubSet[1, 1];
@@ -1619,9 +1619,9 @@ public class PlayScreen : GameScreen {
             if (playerAircraft.IsSecondaryAmmoFull)
             {
               // draw with an anim
-              float val2 = (float)((gameTime.TotalGameTime.TotalSeconds + ((float)0.1 * rocketIndex)) * 16);
-              float val3 = (float)Math.Sin(val2) * 2;
-              printLocation.Y = rocketTop - val3;
+              float ripplePhase = (float)((gameTime.TotalGameTime.TotalSeconds + ((float)0.1 * rocketIndex)) * 16);
+              float rippleOffset = (float)Math.Sin(ripplePhase) * 2;
+              printLocation.Y = rocketTop - rippleOffset;
               textContextDots.Scale = 0.33f + (float)Math.Sin((gameTime.TotalGameTime.TotalSeconds + ((float)0.1 * rocketIndex)) * 16) * 0.01f;
             }
             Vector2 size = LayoutManager.DrawText(textContextDots, 0, printLocation, PointAlignment.MiddleLeft, printOut);

@@ -98,10 +98,10 @@ namespace MiGMadness.Screens
             Rectangle[,] mainRegion = layoutManager
                 .GetCellRectangles(new string[] { "*", "0.76", "*" }, new string[] { "0.22", "0.1", "*", "0.1" }, false);
             _titleRegion = mainRegion[1, 0];
-            Rectangle adoptionAircraftRegion = mainRegion[1, 2];
+            Rectangle aircraftArea = mainRegion[1, 2];
             Rectangle footerRegion = mainRegion[1, 3];
             // The aircraft area is split into four equal rows, one slot for each player.
-            Rectangle[,] lobbyRegions = LayoutManager.Instance.GetCellRectangles(new string[] { "*" }, new string[] { "*", "*", "*", "*" }, adoptionAircraftRegion);
+            Rectangle[,] lobbyRegions = LayoutManager.Instance.GetCellRectangles(new string[] { "*" }, new string[] { "*", "*", "*", "*" }, aircraftArea);
             
             for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
             {

@@ -83,10 +83,10 @@ namespace MiGMadness.Common.Extensions
 				return 1f;
 			}
 
-			var a = viewport.AspectRatio;
-			var b = sourceWidth / (float)sourceHeight;
+			var viewportAspect = viewport.AspectRatio;
+			var sourceAspect = sourceWidth / (float)sourceHeight;
 
-			if (a > b)
+			if (viewportAspect > sourceAspect)
 			{
 				return viewport.Height / (float)sourceHeight;
 			}
