@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
 
 namespace MiGMadness

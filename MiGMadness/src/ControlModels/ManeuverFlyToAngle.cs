@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
 
 namespace MiGMadness.ControlModels
@@ -69,7 +68,7 @@ namespace MiGMadness.ControlModels
 		/// Phases run LeadIn, then Perform (or Abort), then LeadOut, then None; LeadOut lasts one
 		/// update, and End is called on the update after it.
 		/// </summary>
-		public void Update(GameTimer gameTime)
+		public void Update(GameTime gameTime)
 		{
 			float rotationZ = _rotation.Z;
 			float rotationY = _rotation.Y;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
 using MiGMadness.GameStateManagement;
 
@@ -56,7 +55,7 @@ namespace MiGMadness.Screens
         {
             content.Unload();
         }
-        public override void Update(GameTimer gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
@@ -82,7 +81,7 @@ namespace MiGMadness.Screens
 		const float TitleStartFactor = 1 / TitleStartLength;
 
 
-		public override void Draw(GameTimer gameTime)
+		public override void Draw(GameTime gameTime)
 		{
 			// This game has a blue background. Why? Because!
 			ScreenManager.Game.GraphicsDevice.Clear(new Color(0, 5, 15));

@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
 using MiGMadness.ContentTypes;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using GameTimer = Microsoft.Xna.Framework.GameTime;
 using MiGMadness.Common;
 using MiGMadness.ContentTypes;
 using Microsoft.Xna.Framework.Content;
