@@ -380,8 +380,7 @@ namespace MiGMadness
         private int GetTimeToNextDirectionChange(int minTime, int maxTime, float modifier)
         {
             int value = RandomHelper.GetRandomInt(minTime, maxTime);
-            int value2 = (int)((float)value / (modifier));
-            return value2;
+            return (int)(value / modifier);
         }
     }
 }

@@ -933,8 +933,8 @@ namespace MiGMadness
                         // Since magnitude is at least Begin here, this equals Begin. Strength is
                         // then the excess over Begin divided by Spread and capped at 1. For
                         // example, Begin 20, Spread 10 and a gap of 25 give 0.5.
-                        float distanceToBegin = (float)Math.Min(magnitude, World.CoopSeperationLeashBegin);
-                        _leashToStrength = (float)Math.Min((magnitude - distanceToBegin), World.CoopSeperationLeashSpread) / (float)World.CoopSeperationLeashSpread;
+                        float distanceToBegin = Math.Min(magnitude, World.CoopSeperationLeashBegin);
+                        _leashToStrength = Math.Min((magnitude - distanceToBegin), World.CoopSeperationLeashSpread) / World.CoopSeperationLeashSpread;
 
                         // The pull scales with the current speed and with strength raised to
                         // CoopSeperationLeashPower, so it grows gently near Begin.

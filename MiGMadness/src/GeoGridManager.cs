@@ -29,8 +29,7 @@ namespace MiGMadness
             // Rounds to the nearest cell, so cell 0 spans -gridSize/2 to +gridSize/2; with
             // gridSize 100, world 149 maps to 1 and 151 maps to 2. A gridSize of 0 divides by
             // zero.
-            int grid = (int)Math.Round((float)worldComponent / gridSize, 0);
-            return grid;
+            return (int)Math.Round(worldComponent / gridSize, 0);
         }
 
         public static GeoGridReference GetGridReferenceFromWorldCoords(Vector3 position, int gridSize)

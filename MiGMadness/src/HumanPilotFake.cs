@@ -440,8 +440,7 @@ namespace MiGMadness
 		private int GetTimeToNextDirectionChange(int minTime, int maxTime, float modifier)
 		{
 			int before = RandomHelper.GetRandomInt(minTime, maxTime);
-			int after = (int)(before / modifier);
-			return after;
+			return (int)(before / modifier);
 		}
 	}
 }

@@ -373,14 +373,12 @@ namespace MiGMadness.Common
         /// </summary>
         public static Vector2 DrawControlsTextOptimised(TextContext labelTextContext, TextContext controlTextContext, Vector2 position, PointAlignment textOrigin, bool isControllerAttached, string label, string controllerControl, string keyboardKey)
         {
-            string text2 = controllerControl;
-            return DrawComboTextOptimised(controlTextContext, position, textOrigin, text2, labelTextContext, label);
+            return DrawComboTextOptimised(controlTextContext, position, textOrigin, controllerControl, labelTextContext, label);
         }
 
         public static Vector2 DrawControlsTextOptimised(TextContext labelTextContext, TextContext controlTextContext, Vector2 position, PointAlignment textOrigin, string label, string controllerControl)
         {
-            string text2 = controllerControl;
-            return DrawComboTextOptimised(controlTextContext, position, textOrigin, text2, labelTextContext, label);
+            return DrawComboTextOptimised(controlTextContext, position, textOrigin, controllerControl, labelTextContext, label);
         }
 
         public static void DrawControlsText(TextContext actionTextContext, TextContext buttonsTextContext, Rectangle region, PointAlignment alignInRegion, PointAlignment textOrigin, bool isControllerAttached, string text, string controllerControl)

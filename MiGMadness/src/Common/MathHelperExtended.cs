@@ -252,7 +252,7 @@ namespace MiGMadness.Common
         {
             var elapsedTimeSeconds = gameTime.ElapsedGameTime.TotalSeconds;
 
-            var distance = (float)MathHelperExtended.NearZero(currentPosition - desiredPosition, 0.0001f);
+            var distance = MathHelperExtended.NearZero(currentPosition - desiredPosition, 0.0001f);
 
             var initialAcceleration = -stiffness * distance - damping * currentVelocity;
             var acceleration = initialAcceleration / mass;

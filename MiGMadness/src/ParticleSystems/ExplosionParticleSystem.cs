@@ -29,7 +29,7 @@ namespace MiGMadness.ParticleSystems
         {
             // The count is capped at the big-explosion size, so asking for more than 40 particles
             // still spawns only 40.
-            int particles = (int)Math.Min(numExplosionParticles, ExplosionParticleSystem.BigExplosionNumParticles);
+            int particles = Math.Min(numExplosionParticles, ExplosionParticleSystem.BigExplosionNumParticles);
 
             for (int i = 0; i < particles; i++)
             {

@@ -307,7 +307,7 @@ namespace MiGMadness.Screens
             var brightness = PositionToAlpha(slideBrightness);
 
             var rect = LayoutManager.GetTextureToFitRectangle(_lastSlideTexture, destination);
-            var brightColor = new Color(255, 255, 255, (int)255);
+            var brightColor = new Color(255, 255, 255, 255);
             // The back slide is drawn fully opaque, so the new slide's alpha controls the
             // crossfade by itself.
             ScreenManager.SpriteBatch.Draw(_lastSlideTexture, rect, brightColor);

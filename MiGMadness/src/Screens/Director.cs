@@ -83,7 +83,7 @@ namespace MiGMadness.Screens
                 // Runs from 0 at the start of warmup up to 1 when warmup ends. With a 5 second
                 // warmup and 2 seconds left, it gives (5 - 2) / 5 = 0.6. A WaveWarmupSeconds of
                 // zero divides by zero.
-                return (float)(MiGMadnessGame.Settings.WaveWarmupSeconds - _waveWarmup) / (float)MiGMadnessGame.Settings.WaveWarmupSeconds;
+                return (MiGMadnessGame.Settings.WaveWarmupSeconds - _waveWarmup) / MiGMadnessGame.Settings.WaveWarmupSeconds;
             } 
         }
 
@@ -114,7 +114,7 @@ namespace MiGMadness.Screens
             get
             {
                 // Same shape as WaveWarmupPos, but measured against WaveCooldownSeconds.
-                return (float)(MiGMadnessGame.Settings.WaveCooldownSeconds - _waveCooldown) / (float)MiGMadnessGame.Settings.WaveCooldownSeconds;
+                return (MiGMadnessGame.Settings.WaveCooldownSeconds - _waveCooldown) / MiGMadnessGame.Settings.WaveCooldownSeconds;
             }
         }
 

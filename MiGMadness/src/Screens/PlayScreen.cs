@@ -1619,10 +1619,10 @@ public class PlayScreen : GameScreen {
             if (playerAircraft.IsSecondaryAmmoFull)
             {
               // draw with an anim
-              float ripplePhase = (float)((gameTime.TotalGameTime.TotalSeconds + ((float)0.1 * rocketIndex)) * 16);
+              float ripplePhase = (float)((gameTime.TotalGameTime.TotalSeconds + (0.1f * rocketIndex)) * 16);
               float rippleOffset = (float)Math.Sin(ripplePhase) * 2;
               printLocation.Y = rocketTop - rippleOffset;
-              textContextDots.Scale = 0.33f + (float)Math.Sin((gameTime.TotalGameTime.TotalSeconds + ((float)0.1 * rocketIndex)) * 16) * 0.01f;
+              textContextDots.Scale = 0.33f + (float)Math.Sin((gameTime.TotalGameTime.TotalSeconds + (0.1f * rocketIndex)) * 16) * 0.01f;
             }
             Vector2 size = LayoutManager.DrawText(textContextDots, 0, printLocation, PointAlignment.MiddleLeft, printOut);
             // Icons advance by only 20% of their width, so they overlap into a compact stack.
