@@ -50,11 +50,11 @@ namespace MiGMadness
 
         public AIPilot()
         {
-            FullThrottleMaxRangeScaleThreatFront = 0.83f; //start flying at max speed if threat on front
-            AvoidAircraftCollisionDontManeuverChance = 0.33f; //percent chance to do nothing if plane is on collision course
-            ShootMaxRangeScaleThreatFront = 0.85f; 
-            CruiseThrottle = 0f;
-            DodgeThrottle = 0.75f;
+            FullThrottleMaxRangeScaleThreatFront = Constants.AIFullThrottleMaxRangeScaleThreatFrontNormal; //start flying at max speed if threat on front
+            AvoidAircraftCollisionDontManeuverChance = Constants.AIAvoidAircraftCollisionDontManeuverChanceNormal; //percent chance to do nothing if plane is on collision course
+            ShootMaxRangeScaleThreatFront = Constants.AIShootMaxRangeScaleThreatFrontNormal; 
+            CruiseThrottle = Constants.AICruiseThrottleNormal;
+            DodgeThrottle = Constants.AIDodgeThrottleNormal;
         }
 
         public float TurnToAngle { get { return _turnToAngle; } set { _turnToAngle = value; } }

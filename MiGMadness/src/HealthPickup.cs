@@ -13,7 +13,7 @@ namespace MiGMadness
         public HealthPickup()
         {
             // Life fades by 0.2 per second, so a pickup at full life lasts about 5 seconds.
-            this.LifeDecayPerSecond = 0.2f;
+            this.LifeDecayPerSecond = Constants.HealthPickupDecayPerSecond;
         }
 
         public override void Render()

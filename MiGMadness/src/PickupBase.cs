@@ -59,7 +59,7 @@ namespace MiGMadness
             {
                 var direction = Velocity;
                 direction.Normalize();
-                speed -= 7f * elapsedSeconds;
+                speed -= Constants.PickupDragPerSecond * elapsedSeconds;
                 if (speed < 0f)
                     speed = 0f;
                 Velocity = direction * speed;
@@ -70,7 +70,7 @@ namespace MiGMadness
             if (spin != 0f)
             {
                 float spinSign = Math.Sign(_rotationVelocity);
-                spin -= 90f * elapsedSeconds;
+                spin -= Constants.PickupRotationDragPerSecond * elapsedSeconds;
                 if (spin < 0f)
                     spin = 0f;
                 _rotationVelocity = spinSign * spin;

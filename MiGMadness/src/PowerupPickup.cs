@@ -17,7 +17,7 @@ namespace MiGMadness
         public PowerupPickup()
         {
             LifeOnActivation = 1f;
-            LifeDecayPerSecond = 0.1f;
+            LifeDecayPerSecond = Constants.PowerupPickupDecayPerSecond;
             // The starburst texture is static, so each new pickup reloads the shared texture.
             LoadContent();
         }

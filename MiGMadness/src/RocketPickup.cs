@@ -16,7 +16,7 @@ namespace MiGMadness
             : base()
         {
             // Life drops by 0.14 per second, so a full Life of 1 reaches 0 in about 7.1 seconds.
-            LifeDecayPerSecond = 0.14F;
+            LifeDecayPerSecond = Constants.RocketPickupDecayPerSecond;
         }
 
         public override void Render()

@@ -502,14 +502,14 @@ namespace MiGMadness.Screens
                     var pilotAce = aceAircraft.Pilot as AIPilot;
 
                     aceAircraft.PlayerVehicle = PlayerVehicle.MIG15b;
-                    aceAircraft.AircraftCharacteristics.ControlModel.MaxMoveSpeedPerSecond = 33.0f;
-                    aceAircraft.AircraftCharacteristics.ControlModel.TurnVelocityMaxPerSecond = 100.0f;
+                    aceAircraft.AircraftCharacteristics.ControlModel.MaxMoveSpeedPerSecond = Constants.AIMaxMoveSpeedPerSecondAce;
+                    aceAircraft.AircraftCharacteristics.ControlModel.TurnVelocityMaxPerSecond = Constants.AITurnVelocityMaxPerSecondAce;
                     aceAircraft.ArmorEffectiveness = 1.0f;
-                    pilotAce.FullThrottleMaxRangeScaleThreatFront = 0.5f;
-                    pilotAce.AvoidAircraftCollisionDontManeuverChance = 0.95f;
-                    pilotAce.ShootMaxRangeScaleThreatFront = 0.9f;
-                    pilotAce.CruiseThrottle = 0.5f;
-                    pilotAce.DodgeThrottle = 0.9f;
+                    pilotAce.FullThrottleMaxRangeScaleThreatFront = Constants.AIFullThrottleMaxRangeScaleThreatFrontAce;
+                    pilotAce.AvoidAircraftCollisionDontManeuverChance = Constants.AIAvoidAircraftCollisionDontManeuverChanceAce;
+                    pilotAce.ShootMaxRangeScaleThreatFront = Constants.AIShootMaxRangeScaleThreatFrontAce;
+                    pilotAce.CruiseThrottle = Constants.AICruiseThrottleAce;
+                    pilotAce.DodgeThrottle = Constants.AIDodgeThrottleAce;
 
                     aircraftForPilots.Remove(aceAircraft);
 
@@ -522,14 +522,14 @@ namespace MiGMadness.Screens
                     var nonAcePilot = nonAceAircraft.Pilot as AIPilot;
 
                     nonAceAircraft.PlayerVehicle = PlayerVehicle.MIG15;
-                    nonAceAircraft.AircraftCharacteristics.ControlModel.MaxMoveSpeedPerSecond = 25.0f;
-                    nonAceAircraft.AircraftCharacteristics.ControlModel.TurnVelocityMaxPerSecond = 100.0f;
+                    nonAceAircraft.AircraftCharacteristics.ControlModel.MaxMoveSpeedPerSecond = Constants.AIMaxMoveSpeedPerSecondNormal;
+                    nonAceAircraft.AircraftCharacteristics.ControlModel.TurnVelocityMaxPerSecond = Constants.AITurnVelocityMaxPerSecondNormal;
                     nonAceAircraft.ArmorEffectiveness = 0.0f;
-                    nonAcePilot.FullThrottleMaxRangeScaleThreatFront = 0.83f;
-                    nonAcePilot.AvoidAircraftCollisionDontManeuverChance = 0.33f;
-                    nonAcePilot.ShootMaxRangeScaleThreatFront = 0.85f;
-                    nonAcePilot.CruiseThrottle = 0.0f;
-                    nonAcePilot.DodgeThrottle = 0.75f;
+                    nonAcePilot.FullThrottleMaxRangeScaleThreatFront = Constants.AIFullThrottleMaxRangeScaleThreatFrontNormal;
+                    nonAcePilot.AvoidAircraftCollisionDontManeuverChance = Constants.AIAvoidAircraftCollisionDontManeuverChanceNormal;
+                    nonAcePilot.ShootMaxRangeScaleThreatFront = Constants.AIShootMaxRangeScaleThreatFrontNormal;
+                    nonAcePilot.CruiseThrottle = Constants.AICruiseThrottleNormal;
+                    nonAcePilot.DodgeThrottle = Constants.AIDodgeThrottleNormal;
 
                     aircraftForPilots.Remove(nonAceAircraft);
 

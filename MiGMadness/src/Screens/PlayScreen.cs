@@ -514,7 +514,7 @@ public class PlayScreen : GameScreen {
       for (int pickupIndex = 1; pickupIndex <= count; pickupIndex++)
       {
         float angle = RandomHelper.GetRandomFloat(0, 359);
-        float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(180, 720);
+        float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(Constants.PickupMinStartRotationSpeedPerSecond, Constants.PickupMaxStartRotationSpeedPerSecond);
         float moveVector = RandomHelper.GetRandomFloat(14, 25);
         // random move throw
         Vector3 randomMoveBase = RandomHelper.GetRandomVector3(-Vector3.One, Vector3.One, true);
@@ -554,8 +554,8 @@ public class PlayScreen : GameScreen {
         for (int ammoIndex = 0; ammoIndex < aircraft.SecondaryAmmo; ammoIndex++)
         {
           float angle = RandomHelper.GetRandomFloat(0, 359);
-          float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(180, 720);
-          float moveVector = RandomHelper.GetRandomFloat(14, 20);
+          float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(Constants.PickupMinStartRotationSpeedPerSecond, Constants.PickupMaxStartRotationSpeedPerSecond);
+          float moveVector = RandomHelper.GetRandomFloat(Constants.PickupMinStartSpeedPerSecond, Constants.PickupMaxStartSpeedPerSecond);
           // random move throw
           Vector3 randomMoveBase = RandomHelper.GetRandomVector3(-Vector3.One, Vector3.One, true);
           randomMoveBase.Z = 0;
@@ -642,7 +642,7 @@ public class PlayScreen : GameScreen {
       // Pickups stay on the play plane: Z velocity is dropped and Z is set to the aircraft plane.
       velocity.Z = 0;
       float angle = RandomHelper.GetRandomFloat(0, 359);
-      float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(180, 720);
+      float rotationVelocity = RandomHelper.GetNegate() * RandomHelper.GetRandomFloat(Constants.PickupMinStartRotationSpeedPerSecond, Constants.PickupMaxStartRotationSpeedPerSecond);
 
       PowerupPickup pickup = _powerupPickups.Add();
       // didn't add successfully, too many.
