@@ -220,6 +220,7 @@ namespace MiGMadness
 									{
 										case ThreatZones.FrontAndAbove:
 											proposedDirectionChange = futurePredatorAngle - aircraft.Angle;
+											TurnToAngle = aircraft.Angle + proposedDirectionChange;
 											// A zero wait makes the pilot re-evaluate on the next
 											// update while the target stays ahead.
 											_timeToNextDirectionChange = 0;
@@ -231,6 +232,7 @@ namespace MiGMadness
 										case ThreatZones.Front:
 											{
 												proposedDirectionChange = futurePredatorAngle - aircraft.Angle;
+												TurnToAngle = aircraft.Angle + proposedDirectionChange;
 												_timeToNextDirectionChange = 0;
 												if (range > aircraft.ShootSystem.MaxRange * ShootMaxRangeScaleThreatFront)
 												{
@@ -262,6 +264,7 @@ namespace MiGMadness
 											}
 										case ThreatZones.FrontAndBelow:
 											proposedDirectionChange = futurePredatorAngle - aircraft.Angle;
+											TurnToAngle = aircraft.Angle + proposedDirectionChange;
 											_timeToNextDirectionChange = 0;
 											if (range > aircraft.ShootSystem.MaxRange * FullThrottleMaxRangeScaleThreatFront)
 											{
@@ -274,10 +277,6 @@ namespace MiGMadness
 											_timeOfLastDirectionChange = gameTime.TotalGameTime.TotalMilliseconds;
 											_timeToNextDirectionChange = 1000;
 											break;
-									}
-									if (proposedDirectionChange != 0)
-									{
-										TurnToAngle = aircraft.Angle + proposedDirectionChange;
 									}
 								}
 							}
